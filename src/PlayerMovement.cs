@@ -86,9 +86,14 @@ public class PlayerMovement : MonoBehaviour
             stunTimer -= Time.deltaTime;
             testAnimator.StartStun();
         }
-        // This check runs every frame, even when the fighter is not stunned.
+        // This check runs every frame, even when the fighter is not stunned, so movement comes
+        // back only at the stun's end and a headbutt or kick keeps its lock.
         if (stunTimer <= 0)
         {
+            if (_isStunned)
+            {
+                _canMove = true;
+            }
             _isStunned = false;
             testAnimator.StopStun();
         }

@@ -89,8 +89,9 @@ public static class Program
     {
         buttons.Clear();
         views.Clear();
-        Obj("PlayerManager").tag = "PlayerManager";
-        Add<PlayerManager>(GameObject.FindWithTag("PlayerManager"), "sceneToLoad", "FighterSelect");
+        GameObject manager = Obj("PlayerManager");
+        manager.tag = "PlayerManager";
+        Add<PlayerManager>(manager, "sceneToLoad", "FighterSelect");
         foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*.json").OrderBy(f => f))
         {
             string stats = Path.GetFileNameWithoutExtension(file);

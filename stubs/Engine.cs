@@ -176,9 +176,13 @@ namespace UnityEngine
                 rb.velocity += Physics2D.gravity * (rb.gravityScale * step);
                 rb.transform.position += (Vector3)(rb.velocity * step);
                 BoxCollider2D own = rb.GetComponent<BoxCollider2D>();
+                if (own == null || own.isTrigger)
+                {
+                    continue;
+                }
                 foreach (BoxCollider2D c in colliders)
                 {
-                    if (own != null && !own.isTrigger && !c.isTrigger && c.attachedRigidbody == null && rb.velocity.y <= 0 && Overlap(own, c))
+                    if (!c.isTrigger && c.attachedRigidbody == null && rb.velocity.y <= 0 && Overlap(own, c))
                     {
                         rb.transform.position += new Vector3(0, Max(c).y - Min(own).y, 0);
                         rb.velocity = new Vector2(rb.velocity.x, 0);
@@ -196,9 +200,9 @@ namespace UnityEngine
         {
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
             GameObject copy = Clone(original, copies);
-            foreach ((Object from, Object to) in copies)
+            foreach ((Object from, Object to) in copies.Where(pair => pair.Key is Component))
             {
-                for (Type t = from.GetType(); from is Component && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {

@@ -86,7 +86,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
         public bool CompareTag(string tag) => gameObject.tag == tag;
 
@@ -326,11 +325,7 @@ namespace UnityEngine
         public void SetTrigger(string name) => parameters[name] = true;
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         public readonly float seconds;
         public WaitForSeconds(float seconds) => this.seconds = seconds;

@@ -56,7 +56,11 @@ public class BerserkPhase : MonoBehaviour
             }
             else if (llamaCombat.balance <= berserkBalanceMin)
             {
-                llamaCombat.atkStat /= berserkMult;
+                // Only a phase that multiplied atkStat divides it back.
+                if (_newStats)
+                {
+                    llamaCombat.atkStat /= berserkMult;
+                }
                 _newStats = false;
                 
                 // Resetting the counter ends the berserk branch, so the division above runs once
@@ -71,7 +75,7 @@ public class BerserkPhase : MonoBehaviour
 
     void ForceRecovery()
     {
-        berserkCloud.SetActive(true);
+        berserkCloud.SetActive(false);
         berserkText.SetActive(false);
         llamaCombat._isRecovering = true;
         // Berserk ends with a longer recovery window, e.g. recoveryTimer 3 and berserkMult 2 give

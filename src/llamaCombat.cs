@@ -157,10 +157,10 @@ public class llamaCombat : MonoBehaviour
                 // Revenge pays balanceRecovery right away rather than at the end of the window.
                 balance += balanceRecovery;
 
-                if (balance > 30)
+                if (balance > 30 && revengeCounter < revengeCounterArray.Length)
                 {
-                    // Only revenge that leaves balance above 30 counts, and revengeCounterArray
-                    // needs an entry for every count reached.
+                    // Only revenge that leaves balance above 30 counts, up to one count per
+                    // entry of revengeCounterArray.
                     revengeCounter += 1;
                     revengeCounterArray[revengeCounter - 1].color = Color.red;
                 }

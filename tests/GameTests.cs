@@ -130,6 +130,15 @@ public class GameTests
         Assert.Equal((1.2f, 0, true, 20f), (p1.atkStat, p1.revengeCounter, p1._isRecovering, p1.balanceRecovery));
         Assert.Contains("revenge 0", Last(output, "p1"));
         Assert.DoesNotContain("berserk", Last(output, "p1"));
+
+        // A fourth revenge during berserk keeps the count at the last indicator.
+        Play(Pick + revenges + "key X\np1 OnAtkHeadbutt\nwait 0.5");
+        Assert.Equal(3, Get<llamaCombat>(1).revengeCounter);
+
+        // The third revenge lands as key X drops balance to 20 or less: attack was never doubled.
+        string kicked = Repeat("key X", 6) + Repeat("p1 OnAtkHeadbutt\nwait 0.5", 2) + "p2 OnAtkKick\nwait 0.5\n";
+        Play(Pick + kicked + "p1 OnAtkHeadbutt\n" + Repeat("wait 0.02", 5) + "key X\nwait 0.02");
+        Assert.Equal((1.2f, 0), (Get<llamaCombat>(1).atkStat, Get<llamaCombat>(1).revengeCounter));
     }
 
     [Fact]

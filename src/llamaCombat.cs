@@ -139,7 +139,7 @@ public class llamaCombat : MonoBehaviour
         {
             recoverySlider.value = currentRecoveryTimer;
 
-            currentRecoveryTimer += -1 * Time.deltaTime;
+            currentRecoveryTimer -= Time.deltaTime;
             // Clamping at 0 lets the branch below end the recovery.
             currentRecoveryTimer = Mathf.Clamp(currentRecoveryTimer, 0, 100);
 
@@ -200,7 +200,7 @@ public class llamaCombat : MonoBehaviour
         if (balanceText != null)
         {
             // One decimal place, e.g. 57.26 shows as "57.3%".
-            balanceText.text = $"{balance:0.0}" + "%";
+            balanceText.text = $"{balance:0.0}%";
         }
 
         // Attack UI 

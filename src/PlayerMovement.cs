@@ -61,7 +61,7 @@ public class PlayerMovement : MonoBehaviour
             // Jump
             if (isPressed && _onGround)
             {
-                rb.velocity = new Vector2(rb.velocity.x, (jumpPower));
+                rb.velocity = new Vector2(rb.velocity.x, jumpPower);
             }
 
             // Smooths movement when jump button isnt still being held
@@ -107,7 +107,7 @@ public class PlayerMovement : MonoBehaviour
         // Movement
         if (_canMove)
         {
-            rb.velocity = new Vector2((moveValue.x * moveSpeed), rb.velocity.y);
+            rb.velocity = new Vector2(moveValue.x * moveSpeed, rb.velocity.y);
 
             // Increase speed while falling
             if (rb.velocity.y < 1)

@@ -87,9 +87,9 @@ public class BerserkPhase : MonoBehaviour
 
     IEnumerator ResetRevengeIndicator()
     {
-        foreach (Image c in llamaCombat.revengeCounterArray)
+        foreach (Image indicator in llamaCombat.revengeCounterArray)
         {
-            c.color = llamaCombat.revengeCounterColor;
+            indicator.color = llamaCombat.revengeCounterColor;
             // Resets one indicator per frame.
             yield return new WaitForSeconds(0f);
         }

@@ -42,7 +42,7 @@ public static class Program
     {
         if (words.Length == 2 && words[0] == "wait")
         {
-            for (int i = (int)Math.Round(float.Parse(words[1]) * 50); i > 0; i--)
+            for (int i = (int)Math.Round(float.Parse(words[1]) / Engine.step); i > 0; i--)
             {
                 Step();
             }
